@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using DocuWare.Services.Http.Client;
+using RalviVik.Services.Http.Client;
 using GenericConnector.Upload.Model;
 
 namespace PlatformConnectorExtension

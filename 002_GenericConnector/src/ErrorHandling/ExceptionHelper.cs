@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Net;
-using DocuWare.Services.Http.Client;
+using RalviVik.Services.Http.Client;
 using Xamarin.Forms;
 using System.Threading.Tasks;
 using GenericConnector.Localization;

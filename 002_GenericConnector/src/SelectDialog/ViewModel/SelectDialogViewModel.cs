@@ -46,7 +46,7 @@ namespace GenericConnector.SelectDialog.ViewModel
         {
             Connection connection = couple.Connection;
             // Null when there is no previous target.
-            Dialog dialogToSelect = couple.TargetOld?.StoreDialog;
+            StoreDialog dialogToSelect = couple.TargetOld?.StoreDialog;
 
             Target fileCabinet = couple.TargetNew;
             if (fileCabinet == null || !fileCabinet.IsFileCabinet)

@@ -36,7 +36,7 @@ namespace GenericConnector.StoreDialogInfo.View
 		/// Throws if the item is not a StoreDialogListItem, since the cast result is used
 		/// unchecked.
 		/// </summary>
-		public override DataTemplate SelectTemplate (object item, BindableObject container)
+		protected override DataTemplate OnSelectTemplate (object item, BindableObject container)
 		{
 			StoreDialogListItem fi = item as StoreDialogListItem;
 

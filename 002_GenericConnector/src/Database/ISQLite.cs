@@ -1,0 +1,9 @@
+using SQLite.Net;
+
+namespace GenericConnector.Database
+{
+    public interface ISQLite
+    {
+        SQLiteConnection GetConnection();
+    }
+}

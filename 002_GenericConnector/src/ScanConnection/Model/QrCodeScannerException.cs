@@ -1,0 +1,11 @@
+using System;
+
+namespace GenericConnector.ScanConnection.Model
+{
+    public class QrCodeScannerException : Exception
+    {
+        public QrCodeScannerException(string message) : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace GenericConnector.StoreDialogInfo.Model
+{
+	public class InvalidFieldException : Exception
+	{
+		public InvalidFieldException (string message) : base (message)
+		{
+		}
+	}
+}
