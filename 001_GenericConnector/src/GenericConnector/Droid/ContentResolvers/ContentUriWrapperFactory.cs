@@ -3,7 +3,6 @@ using Android.Database;
 using Android.Net;
 using Android.Provider;
 using GenericConnector.Upload.Model;
-using Java.IO;
 using System;
 
 namespace GenericConnector.Droid.ContentResolvers

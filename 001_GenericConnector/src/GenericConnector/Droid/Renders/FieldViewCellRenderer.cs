@@ -14,11 +14,10 @@ using XColor = Xamarin.Forms.Color;
 using Color = Android.Graphics.Color;
 using AColor = Android.Graphics.Color;
 using TextAlignment = Android.Views.TextAlignment;
-using GenericConnector.Helper;
-using GenericConnector.Helper.Android;
 using AScale = Android.Widget.ImageView.ScaleType;
 using Xamarin.Forms.Platform.Android;
 using GenericConnector.ErrorHandling;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(GenericConnector.StoreDialogInfo.View.FieldViewCell), typeof(GenericConnector.Droid.Renders.FieldViewCellRenderer))]
 
 namespace GenericConnector.Droid.Renders
 {

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(GenericConnector.View.HubCameraView), typeof(GenericConnector.Droid.Renders.HubCameraRenderer))]
 namespace GenericConnector.Droid.Renders
 {
     using System;

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(GenericConnector.View.HubDatePicker), typeof(GenericConnector.Droid.Renders.HubDatePickerRenderer))]
 namespace GenericConnector.Droid.Renders
 {
     using System;
@@ -8,7 +9,6 @@ namespace GenericConnector.Droid.Renders
     using Xamarin.Forms;
     using Xamarin.Forms.Platform.Android;
     using GenericConnector.View;
-    using GenericConnector.View.Base;
 
     /// <summary>
     /// Shows a label that opens the native date dialog when tapped, instead of using an editable

@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using ActionMode = Android.Views.ActionMode;
 using Color = Xamarin.Forms.Color;
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.Entry), typeof(GenericConnector.Droid.Renders.HubEntryRender))]
 
 namespace GenericConnector.Droid.Renders
 {

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.ListView), typeof(GenericConnector.Droid.Renders.HubListViewRenderer))]
 namespace GenericConnector.Droid.Renders
 {
     using Android.Content.Res;

@@ -1,3 +1,4 @@
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.StackLayout), typeof(GenericConnector.Droid.Renders.HubStackLayoutRenderer))]
 namespace GenericConnector.Droid.Renders
 {
     using Android.Graphics.Drawables;
