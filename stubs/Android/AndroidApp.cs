@@ -193,7 +193,13 @@ namespace Android.OS
 {
     public interface IParcelable { }
     public interface IBinder { }
-    public class Binder : Java.Lang.Object, IBinder { }
+    public class Binder : Java.Lang.Object, IBinder
+    {
+        private readonly Java.Lang.Object owner;
+        public Binder(Java.Lang.Object owner = null) => this.owner = owner;
+        /// <summary>The object behind the binder, as a caller in the same process gets it.</summary>
+        public Java.Lang.Object QueryLocalInterface(string descriptor) => owner;
+    }
     public class Handler : Java.Lang.Object { }
 
     public class Bundle : Java.Lang.Object
@@ -257,8 +263,8 @@ namespace Android.Accounts
 
     public abstract class AbstractAccountAuthenticator : Java.Lang.Object
     {
-        protected AbstractAccountAuthenticator(Context context) { }
-        public IBinder IBinder { get; } = new Android.OS.Binder();
+        protected AbstractAccountAuthenticator(Context context) => IBinder = new Android.OS.Binder(this);
+        public IBinder IBinder { get; }
         public abstract Bundle EditProperties(AccountAuthenticatorResponse response, string accountType);
         public abstract Bundle AddAccount(AccountAuthenticatorResponse response, string accountType, string authTokenType, string[] requiredFeatures, Bundle options);
         public abstract Bundle ConfirmCredentials(AccountAuthenticatorResponse response, Account account, Bundle options);
