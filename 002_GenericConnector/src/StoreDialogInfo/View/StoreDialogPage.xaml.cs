@@ -52,6 +52,12 @@ namespace GenericConnector.StoreDialogInfo.View
 				if (!itemOfField.TryGetValue (field, out var item)) {
 					item = new StoreDialogListItem (field);
 					itemOfField [field] = item;
+					// A picked date has no Completed event: the row is checked again as the date is set.
+					field.PropertyChanged += (s, e) => {
+						if (e.PropertyName == "Date" && !item.IsCorrect) {
+							try { item.Check (true); } catch (InvalidFieldException) { }
+						}
+					};
 				}
 				items.Add (item);
 				if (field is StoreDialogKeywordEntryField entryField) {
