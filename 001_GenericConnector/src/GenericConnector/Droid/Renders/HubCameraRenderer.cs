@@ -83,8 +83,8 @@ namespace GenericConnector.Droid.Renders
 
             base.SetNativeControl(zview);
 
-            // Fills in the size of the orientation not yet measured by scaling from the one that
-            // is, then applies the stored size.
+            // Fills in the size of the orientation not yet measured from the one that is (the
+            // same view turned: its long side stays the screen's short side), then applies it.
             AndroidService.Instance.orientationChangeHandler += delegate(object sender, OrientationChangeEventArgs args)
             {
                 isPortrait = args.Height > args.Width;
@@ -92,9 +92,7 @@ namespace GenericConnector.Droid.Renders
                 {
                     if (cameraPortraitWidth == 0 && cameraPortraitHeight == 0)
                     {
-                        // Example: landscape width 1000 and a 1080 wide by 1920 high screen gives
-                        // 1000 * 1920 / 1080 = 1777 (integer division).
-                        cameraPortraitWidth = cameraLandscapeWidth * args.Height / args.Width;
+                        cameraPortraitWidth = cameraLandscapeHeight;
                         cameraPortraitHeight = cameraLandscapeWidth * cameraPortraitWidth / cameraLandscapeHeight;
                     }
 
@@ -105,7 +103,7 @@ namespace GenericConnector.Droid.Renders
                 {
                     if (cameraLandscapeWidth == 0 && cameraLandscapeHeight == 0)
                     {
-                        cameraLandscapeWidth = cameraPortraitWidth * args.Height / args.Width;
+                        cameraLandscapeWidth = cameraPortraitHeight;
                         cameraLandscapeHeight = cameraLandscapeWidth * cameraPortraitWidth / cameraPortraitHeight;
                     }
 
