@@ -76,6 +76,11 @@ namespace GenericConnector
 
         private void ShowAlert(string message, string developerMessage = null)
         {
+            // An app that a newer start replaced shows nothing.
+            if (current != this)
+            {
+                return;
+            }
             if (developerMessage != null)
             {
                 Console.Error.WriteLine(developerMessage);
