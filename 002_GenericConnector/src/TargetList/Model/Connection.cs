@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 
 namespace GenericConnector.TargetList.Model
@@ -7,7 +8,7 @@ namespace GenericConnector.TargetList.Model
     /// A connection to a document server: address, organization and user with password, and the
     /// targets the user chose on it.
     /// </summary>
-    public class Connection
+    public class Connection : INotifyPropertyChanged
     {
         public Connection()
         {
@@ -21,6 +22,8 @@ namespace GenericConnector.TargetList.Model
             Username = username;
             Name = name;
         }
+
+        public event PropertyChangedEventHandler PropertyChanged;
 
         public string Url { get; set; }
 
@@ -71,6 +74,8 @@ namespace GenericConnector.TargetList.Model
                 Targets.Clear();
                 Targets.AddRange(other.Targets);
             }
+            // An edit shows at once on the rows of the connection.
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(null));
         }
 
         /// <summary>A copy whose targets are copies too, with the same UUIDs.</summary>

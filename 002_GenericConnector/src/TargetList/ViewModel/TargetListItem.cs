@@ -13,6 +13,14 @@ namespace GenericConnector.TargetList.ViewModel
         public TargetListItem(Connection connection)
         {
             Connection = connection;
+            if (connection != null)
+            {
+                connection.PropertyChanged += (sender, e) =>
+                {
+                    OnPropertyChanged(nameof(Name));
+                    OnPropertyChanged(nameof(Detail));
+                };
+            }
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -370,8 +370,10 @@ namespace GenericConnector.TargetList.ViewModel {
                                     x.Preserved.Name.Equals (item.Preserved.Name);
                             });
 
-                            // Only the first matching item's Connection copy is edited and stored.
+                            // Only the first matching item's Connection copy is edited and stored. It is
+                            // copied again here, so a global default toggled since the removal is kept.
                             if (existingItem == null) {
+                                item.Connection = item.Preserved.Copy ();
                                 item.Connection.Targets.Remove (item.Connection.Targets.Find ((x) => x.UUID.Equals (item.TargetOld.UUID)));
                                 list.Add (item);
                             } else if (existingItem.Connection != null) {
@@ -388,6 +390,9 @@ namespace GenericConnector.TargetList.ViewModel {
                     foreach (var item in list) {
                         if (item.Connection == null) {
                             await App.Service.CredentialsStorage.RemoveConnectionAsync (item.Preserved);
+                            if (this.globalTarget != null && object.ReferenceEquals (this.globalTarget.Connection, item.Preserved)) {
+                                this.globalTarget = null;
+                            }
                         } else {
                             // After removing targets, those targets can be added again.
                             item.Connection.AreTargetsAvailable = true;
