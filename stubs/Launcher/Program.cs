@@ -15,20 +15,19 @@ namespace RalviVik.Launcher
     {
         public static int Main(string[] args)
         {
-            Intent intent;
-            if (args.Length == 0)
-            {
-                intent = new Intent(Intent.ActionMain);
-            }
-            else
-            {
-                var uri = args[0].StartsWith("content://", StringComparison.OrdinalIgnoreCase)
-                    ? args[0]
-                    : new Uri(Path.GetFullPath(args[0])).AbsoluteUri;
-                intent = new Intent(Intent.ActionSend).PutExtra(Intent.ExtraStream, Android.Net.Uri.Parse(uri));
-            }
-            Console.Out.Write(Phone.Start(new GenericConnector.Droid.MainActivity(), intent));
+            Console.Out.Write(Phone.Start(new GenericConnector.Droid.MainActivity(), IntentOf(args.Length == 0 ? null : args[0])));
             return Phone.RunConsole(Console.In, Console.Out);
+        }
+
+        /// <summary>The Intent that Android gives MainActivity for the argument.</summary>
+        public static Intent IntentOf(string arg)
+        {
+            if (arg == null)
+            {
+                return new Intent(Intent.ActionMain);
+            }
+            var uri = arg.StartsWith("content://", StringComparison.OrdinalIgnoreCase) ? arg : new Uri(Path.GetFullPath(arg)).AbsoluteUri;
+            return new Intent(Intent.ActionSend).PutExtra(Intent.ExtraStream, Android.Net.Uri.Parse(uri));
         }
     }
 }

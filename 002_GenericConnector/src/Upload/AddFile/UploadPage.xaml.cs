@@ -48,12 +48,18 @@ namespace GenericConnector.Upload.AddFile
 			isUploading = true;
 			try {
 				var file = factory.createFileInfoWrapper ();
-				var progress = new Progress<double> (p => progressLabel.Text = StringResources.uploading + " " + (int)(p * 100) + " %");
-				await App.WebManager.UploadAsync (item.Connection, item.Target, file, progress);
-				progressLabel.Text = null;
-				await DisplayAlert (StringResources.upload, StringResources.upload_done.Replace ("%", file.Name).Replace ("#", item.Target.Name), StringResources.ok);
+				// Reports are posted to the main thread, so one may arrive after the upload ended; it is dropped.
+				bool ended = false;
+				var progress = new Progress<double> (p => progressLabel.Text = ended ? null : StringResources.uploading + " " + (int)(p * 100) + " %");
+				try {
+					await App.WebManager.UploadAsync (item.Connection, item.Target, file, progress);
+				} finally {
+					ended = true;
+					progressLabel.Text = null;
+				}
+				string done = StringResources.upload_done.Replace ("%", "{0}").Replace ("#", "{1}");
+				await DisplayAlert (StringResources.upload, string.Format (done, file.Name, item.Target.Name), StringResources.ok);
 			} catch (Exception ex) {
-				progressLabel.Text = null;
 				ex.Handle ();
 			} finally {
 				isUploading = false;
