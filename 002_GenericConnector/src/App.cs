@@ -20,8 +20,8 @@ namespace GenericConnector
 
         public App(INativeService service)
         {
-            // A new start drops the pages of the one before, so only one view model answers.
-            current?.DropTargetListPage();
+            // A new start retires the app before it, so only one view model and one app answer.
+            current?.Retire();
             current = this;
             Service = service;
             WebManager = new WebManager();
@@ -69,6 +69,14 @@ namespace GenericConnector
             MainPage = new NavigationPage(page);
         }
 
+        private void Retire()
+        {
+            DropTargetListPage();
+            MessagingCenter.Unsubscribe<Exception, string>(this, "UserError");
+            MessagingCenter.Unsubscribe<HttpClientRequestException, Tuple<string, string>>(this, "ServerError");
+            MessagingCenter.Unsubscribe<Exception, Tuple<string, string>>(this, "CriticalError");
+        }
+
         private void DropTargetListPage()
         {
             ((MainPage as NavigationPage)?.RootPage as TargetListPage)?.Drop();
@@ -76,11 +84,6 @@ namespace GenericConnector
 
         private void ShowAlert(string message, string developerMessage = null)
         {
-            // An app that a newer start replaced shows nothing.
-            if (current != this)
-            {
-                return;
-            }
             if (developerMessage != null)
             {
                 Console.Error.WriteLine(developerMessage);

@@ -24,8 +24,8 @@ namespace Android.Runtime;
 /// The phone. API for tests and the launcher (call it from one thread at a time, never from the main loop):
 /// string Start(Activity, Intent): sets the Intent, runs OnCreate(null) on the main loop until idle, returns the screen.
 /// string Execute(command): runs one command until idle, returns what the console shows after it. string Screen; Page CurrentPage;
-/// object RendererOf(element or cell); bool HasEnded (quit, or back on the first page); int Width, Height (dp, 360 x 640 until rotated);
-/// TimeSpan IdleTimeout (60 s); void Reset(): drops the app, alerts, dialog, renderers and main loop, for a fresh start;
+/// bool HasEnded (quit, or back on the first page); int Width, Height (dp, 360 x 640 until rotated);
+/// void Reset(): drops the app, alerts, dialog, renderers and main loop, for a fresh start;
 /// int RunConsole(TextReader, TextWriter): echoes each command as "> command", writes the screen after it, until quit or the end of input (then quits).
 /// Commands: tap N, type N TEXT, pick N YYYY-MM-DD, scan TEXT, rotate, back, ok, cancel, quit.
 /// Idle: the main loop's queue is empty and no async void operation (nor timer, nor scan) is outstanding, but for one that
@@ -47,7 +47,7 @@ public static class Phone
 
     public static int Width { get; private set; } = 360;
     public static int Height { get; private set; } = 640;
-    public static TimeSpan IdleTimeout { get; set; } = TimeSpan.FromSeconds(60);
+    internal static readonly TimeSpan IdleTimeout = TimeSpan.FromSeconds(60);
     public static bool HasEnded { get; private set; }
     public static string Screen => OnMain(Render);
     public static Page CurrentPage => OnMain(() => Leaf(Application.Current?.MainPage));
@@ -74,7 +74,7 @@ public static class Phone
         catch (Exception e) { Crash(e); return null; }
     }));
 
-    public static object RendererOf(object elementOrCell) =>
+    private static object RendererOf(object elementOrCell) =>
         elementOrCell != null && renderers.TryGetValue(elementOrCell, out var r) ? (r is CellHolder h ? h.Renderer : r) : null;
 
     public static void Reset()

@@ -57,8 +57,7 @@ namespace GenericConnector.Upload.AddFile
 					ended = true;
 					progressLabel.Text = null;
 				}
-				string done = StringResources.upload_done.Replace ("%", "{0}").Replace ("#", "{1}");
-				await DisplayAlert (StringResources.upload, string.Format (done, file.Name, item.Target.Name), StringResources.ok);
+				await DisplayAlert (StringResources.upload, string.Format (StringResources.upload_done, file.Name, item.Target.Name), StringResources.ok);
 			} catch (Exception ex) {
 				ex.Handle ();
 			} finally {
