@@ -5,7 +5,6 @@ using GenericConnector.Localization;
 using GenericConnector.TargetList.View;
 using GenericConnector.Upload.AddFile;
 using GenericConnector.Upload.Model;
-using RalviVik.Services.Http.Client;
 using Xamarin.Forms;
 
 namespace GenericConnector
@@ -33,7 +32,7 @@ namespace GenericConnector
             };
 
             MessagingCenter.Subscribe<Exception, string>(this, "UserError", (e, message) => ShowAlert(message));
-            MessagingCenter.Subscribe<HttpClientRequestException, Tuple<string, string>>(this, "ServerError", (e, messages) => ShowAlert(messages.Item1, messages.Item2));
+            MessagingCenter.Subscribe<Exception, Tuple<string, string>>(this, "ServerError", (e, messages) => ShowAlert(messages.Item1, messages.Item2));
             MessagingCenter.Subscribe<Exception, Tuple<string, string>>(this, "CriticalError", (e, messages) => ShowAlert(messages.Item1, messages.Item2));
         }
 
@@ -73,7 +72,7 @@ namespace GenericConnector
         {
             DropTargetListPage();
             MessagingCenter.Unsubscribe<Exception, string>(this, "UserError");
-            MessagingCenter.Unsubscribe<HttpClientRequestException, Tuple<string, string>>(this, "ServerError");
+            MessagingCenter.Unsubscribe<Exception, Tuple<string, string>>(this, "ServerError");
             MessagingCenter.Unsubscribe<Exception, Tuple<string, string>>(this, "CriticalError");
         }
 

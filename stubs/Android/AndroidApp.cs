@@ -126,6 +126,7 @@ namespace Android.Content
         public string Action { get; set; }
         public ActivityFlags Flags { get; set; }
         public Bundle Extras { get; set; }
+        public Android.Net.Uri Data { get; set; }
 
         public Intent PutExtra(string name, IParcelable value)
         {

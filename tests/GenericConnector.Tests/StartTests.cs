@@ -29,6 +29,7 @@ namespace GenericConnector.Tests
         {
             { new TargetNotFoundException("No target here.", true), "No target here." },
             { new HttpClientRequestException(HttpStatusCode.InternalServerError, null), StringResources.Http500 },
+            { new WebException("bad reply", WebExceptionStatus.ServerProtocolViolation), StringResources.ServerProtocolViolation },
             { new InvalidOperationException("internal"), StringResources.UnknownError },
         };
 

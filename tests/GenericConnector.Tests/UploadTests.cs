@@ -37,13 +37,15 @@ namespace GenericConnector.Tests
             return path;
         }
 
-        [Fact]
-        public async Task SharedFileIsUploadedWithTheTargetsIndexValues()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task SharedFileIsUploadedWithTheTargetsIndexValues(bool openedWithViewAction)
         {
             await StoreAsync(await AnnaWithAsync("Invoices", "dlg-invoice-quick", "ACME Ltd"));
             string path = SharedFile("invoice #7.pdf");
 
-            Start(Program.IntentOf(path));
+            Start(Program.IntentOf(path, openedWithViewAction));
             var screen = Tap("Invoices");
 
             Assert.Contains("alert: Upload: invoice #7.pdf was stored in Invoices.", screen);

@@ -393,9 +393,8 @@ namespace GenericConnector.ErrorHandling
 				}
                 else if (IsServerError(e))
 				{
-					// IsServerError can be true for a WebException, and then this cast yields null
-					// as the sender.
-					MessagingCenter.Send(e as HttpClientRequestException, "ServerError", new Tuple<string, string>(GetUserMessage(e), GetDeveloperMessage(e, "")));
+					// IsServerError can be true for a WebException too, so the sender goes as an Exception.
+					MessagingCenter.Send<Exception, Tuple<string,string>>(e, "ServerError", new Tuple<string, string>(GetUserMessage(e), GetDeveloperMessage(e, "")));
 				}
 				else
 				{

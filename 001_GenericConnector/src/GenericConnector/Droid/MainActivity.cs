@@ -74,7 +74,8 @@ namespace GenericConnector.Droid
         try
         {
           AbsFileInfoWrapperFactory absFileInfoWrapper = null;
-          var extra = this.Intent.Extras.GetParcelable(Intent.ExtraStream);
+          // A send carries the item as its stream extra, a view as the intent's data.
+          var extra = this.Intent.Extras?.GetParcelable(Intent.ExtraStream) ?? this.Intent.Data;
           // Content URIs are read through the ContentResolver; any other value is taken as a file
           // URI and turned into a local path.
           if (extra.ToString().StartsWith("content"))

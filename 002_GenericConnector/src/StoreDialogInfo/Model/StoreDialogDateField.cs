@@ -103,7 +103,7 @@ namespace GenericConnector.StoreDialogInfo.Model
 				if (date == null) {
 					return null;
 				} else {
-					return date.Value.ToString (extFormat);
+					return date.Value.ToString (extFormat, new CultureInfo ("en-US"));
 				}
 			}
 		}

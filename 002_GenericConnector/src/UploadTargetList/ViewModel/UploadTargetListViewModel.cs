@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using GenericConnector.TargetList.Model;
 using System.Runtime.CompilerServices;
@@ -21,7 +22,7 @@ namespace GenericConnector.UploadTargetList.ViewModel
         public UploadTargetListViewModel()
         {
             itemsSource = new UploadTargetList();
-            itemsSource.CollectionChanged += (sender, e) => OnPropertyChanged(nameof(ItemsSource));
+            itemsSource.CollectionChanged += OnItemsSourceChanged;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -57,12 +58,21 @@ namespace GenericConnector.UploadTargetList.ViewModel
                     throw new NullReferenceException();
                 }
 
-                // Replacing one empty list with another raises no change notification.
-                if (itemsSource == value || (itemsSource.Count == 0 && value.Count == 0)) return;
+                if (itemsSource == value) return;
+                // Replacing one empty list with another raises no change notification, but the new
+                // list is still kept, and changes to it are announced from now on.
+                bool bothEmpty = itemsSource.Count == 0 && value.Count == 0;
 
+                itemsSource.CollectionChanged -= OnItemsSourceChanged;
                 itemsSource = value;
-                OnPropertyChanged(nameof(ItemsSource));
+                itemsSource.CollectionChanged += OnItemsSourceChanged;
+                if (!bothEmpty) OnPropertyChanged(nameof(ItemsSource));
             }
+        }
+
+        private void OnItemsSourceChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            OnPropertyChanged(nameof(ItemsSource));
         }
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)

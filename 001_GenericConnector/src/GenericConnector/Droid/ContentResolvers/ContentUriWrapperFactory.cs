@@ -36,11 +36,17 @@ namespace GenericConnector.Droid.ContentResolvers
         var nameIndex = cursor.GetColumnIndex(IOpenableColumns.DisplayName);
         var sizeIndex = cursor.GetColumnIndex(IOpenableColumns.Size);
 
-        // Only the first row is read.
-        cursor.MoveToFirst();
-        filename = cursor.GetString(nameIndex);
-        length = cursor.GetLong(sizeIndex);
-        cursor.Close();
+        // Only the first row is read; the cursor is closed even when reading it fails.
+        try
+        {
+          cursor.MoveToFirst();
+          filename = cursor.GetString(nameIndex);
+          length = cursor.GetLong(sizeIndex);
+        }
+        finally
+        {
+          cursor.Close();
+        }
       }
       else
       {

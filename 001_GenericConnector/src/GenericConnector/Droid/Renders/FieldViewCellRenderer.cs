@@ -134,11 +134,12 @@ namespace GenericConnector.Droid.Renders
 
       }
 
+      bool firstFetch = vm.Cell == null;
       vm.Cell= nativeCell;
 
-      // A handler is added each time the cell is fetched; it swaps only between error and normal
-      // backgrounds, not the read-only or keyword pieces.
-      vm.PropertyChanged += ( sender, e ) => {
+      // The handler is added on the item's first fetch only, as it reads the item's current cell; it
+      // swaps only between error and normal backgrounds, not the read-only or keyword pieces.
+      if (firstFetch) vm.PropertyChanged += ( sender, e ) => {
         if(e.PropertyName.Equals("IsCorrect"))
         {
           var model = sender as StoreDialogListItem;

@@ -39,6 +39,7 @@ namespace GenericConnector.Droid.Renders
         /// </summary>
         private static CameraResolution optimalResolution = null;
         private static MobileBarcodeScanningOptions options = null;
+        private static bool orientationHandlerAdded = false;
 
         protected override void OnElementChanged(Xamarin.Forms.Platform.Android.ElementChangedEventArgs<Xamarin.Forms.View> e)
         {
@@ -84,7 +85,11 @@ namespace GenericConnector.Droid.Renders
             base.SetNativeControl(zview);
 
             // Fills in the size of the orientation not yet measured from the one that is (the
-            // same view turned: its long side stays the screen's short side), then applies it.
+            // same view turned: its long side stays the screen's short side), then applies it. It
+            // reads only the shared fields, so one handler on the shared service serves every renderer.
+            if (orientationHandlerAdded)
+                return;
+            orientationHandlerAdded = true;
             AndroidService.Instance.orientationChangeHandler += delegate(object sender, OrientationChangeEventArgs args)
             {
                 isPortrait = args.Height > args.Width;
