@@ -42,12 +42,12 @@ namespace GenericConnector.ErrorHandling
 				|| ex.StatusCode == HttpStatusCode.NotImplemented
 				|| ex.StatusCode == HttpStatusCode.BadGateway
 				|| ex.StatusCode == HttpStatusCode.HttpVersionNotSupported
-				|| ex.StatusCode == (HttpStatusCode)506;
+				|| ex.StatusCode == HttpStatusCode.VariantAlsoNegotiates;
 			} else if (e.GetType ().Equals (typeof(WebException))) {
 				var ex = e as WebException;
 				// Only this one WebException status counts as a server error; every other status
 				// is either user presentable, ignorable or critical.
-				return ex.Status == (WebExceptionStatus)11; // ServerProtocolViolation
+				return ex.Status == WebExceptionStatus.ServerProtocolViolation;
 			}
 			return false;
 		}
@@ -73,27 +73,27 @@ namespace GenericConnector.ErrorHandling
 				|| ex.StatusCode == HttpStatusCode.NotFound
 				|| ex.StatusCode == HttpStatusCode.ProxyAuthenticationRequired
 				|| ex.StatusCode == HttpStatusCode.Conflict
-				|| ex.StatusCode == (HttpStatusCode)429
+				|| ex.StatusCode == HttpStatusCode.TooManyRequests
 				|| ex.StatusCode == (HttpStatusCode)444
 				|| ex.StatusCode == HttpStatusCode.ServiceUnavailable
 				|| ex.StatusCode == HttpStatusCode.GatewayTimeout
-				|| ex.StatusCode == (HttpStatusCode)507;
+				|| ex.StatusCode == HttpStatusCode.InsufficientStorage;
 			} else if (e.GetType ().Equals (typeof(WebException))) {
 				var ex = e as WebException;
-				return ex.Status == WebExceptionStatus.Success // 0
-				|| ex.Status == (WebExceptionStatus)1 // NameResolutionFailure
-				|| ex.Status == WebExceptionStatus.ConnectFailure // 2
-				|| ex.Status == (WebExceptionStatus)3 // ReceiveFailure
-				|| ex.Status == WebExceptionStatus.SendFailure // 4
-				|| ex.Status == (WebExceptionStatus)8 // ConnectionClosed
-				|| ex.Status == (WebExceptionStatus)9 // TrustFailure
-				|| ex.Status == (WebExceptionStatus)10 // SecureChannelFailure
-				|| ex.Status == (WebExceptionStatus)12 // KeepAliveFailure
-				|| ex.Status == (WebExceptionStatus)14 // Timeout
-				|| ex.Status == (WebExceptionStatus)15 // ProxyNameResolutionFailure
-				|| ex.Status == (WebExceptionStatus)18 // CacheEntryNotFound
-				|| ex.Status == (WebExceptionStatus)19 // RequestProhibitedByCachePolicy
-				|| ex.Status == (WebExceptionStatus)20; // RequestProhibitedByProxy
+				return ex.Status == WebExceptionStatus.Success
+				|| ex.Status == WebExceptionStatus.NameResolutionFailure
+				|| ex.Status == WebExceptionStatus.ConnectFailure
+				|| ex.Status == WebExceptionStatus.ReceiveFailure
+				|| ex.Status == WebExceptionStatus.SendFailure
+				|| ex.Status == WebExceptionStatus.ConnectionClosed
+				|| ex.Status == WebExceptionStatus.TrustFailure
+				|| ex.Status == WebExceptionStatus.SecureChannelFailure
+				|| ex.Status == WebExceptionStatus.KeepAliveFailure
+				|| ex.Status == WebExceptionStatus.Timeout
+				|| ex.Status == WebExceptionStatus.ProxyNameResolutionFailure
+				|| ex.Status == WebExceptionStatus.CacheEntryNotFound
+				|| ex.Status == WebExceptionStatus.RequestProhibitedByCachePolicy
+				|| ex.Status == WebExceptionStatus.RequestProhibitedByProxy;
 			} else if (e.GetType().Equals(typeof(StoreDialogInfo.Model.InvalidFieldException))) {
 				return true;
 			} else if (e.GetType().Equals(typeof(UploadTargetList.Model.UploadTargetListEmptyException))) {
@@ -134,7 +134,7 @@ namespace GenericConnector.ErrorHandling
 			} else if (e.GetType().Equals(typeof(WebException))) {
 				var ex = e as WebException;
 				// A cancelled web request is ignorable for the same reason as a cancelled task.
-				return ex.Status == WebExceptionStatus.RequestCanceled; // 6
+				return ex.Status == WebExceptionStatus.RequestCanceled;
 			}
 			return false;
 		}
@@ -161,7 +161,7 @@ namespace GenericConnector.ErrorHandling
 				else
 				{
 					// The status is switched on as an int so codes without an HttpStatusCode
-					// member, such as 429 or 507, can still be matched.
+					// member, such as 444, can still be matched.
 					switch ((int)ex.StatusCode)
 					{
 					case (int)HttpStatusCode.OK:
@@ -204,9 +204,9 @@ namespace GenericConnector.ErrorHandling
 						return StringResources.Http417;
 					case (int)HttpStatusCode.UpgradeRequired:
 						return StringResources.Http426;
-					case 429:
+					case (int)HttpStatusCode.TooManyRequests:
 						return StringResources.Http429;
-					case 431:
+					case (int)HttpStatusCode.RequestHeaderFieldsTooLarge:
 						return StringResources.Http431;
 					case 444:
 						return StringResources.Http444;
@@ -222,9 +222,9 @@ namespace GenericConnector.ErrorHandling
 						return StringResources.Http504;
 					case (int)HttpStatusCode.HttpVersionNotSupported:
 						return StringResources.Http505;
-					case 506:
+					case (int)HttpStatusCode.VariantAlsoNegotiates:
 						return StringResources.Http506;
-					case 507:
+					case (int)HttpStatusCode.InsufficientStorage:
 						return StringResources.Http507;
 					default:
 					{
@@ -245,45 +245,45 @@ namespace GenericConnector.ErrorHandling
 					// Success carries no useful status text, so the exception's own message is
 					// shown instead.
 					return e.Message;
-				case 1: // NameResolutionFailure
+				case (int)WebExceptionStatus.NameResolutionFailure:
 					return StringResources.NameResolutionFailure;
 				case (int)WebExceptionStatus.ConnectFailure:
 					return StringResources.ConnectFailure;
-				case 3: // ReceiveFailure
+				case (int)WebExceptionStatus.ReceiveFailure:
 					return StringResources.ReceiveFailure;
 				case (int)WebExceptionStatus.SendFailure:
 					return StringResources.SendFailure;
-				case 5: // PipelineFailure
+				case (int)WebExceptionStatus.PipelineFailure:
 					return StringResources.PipelineFailure;
 				case (int)WebExceptionStatus.RequestCanceled:
 					return StringResources.RequestCanceled;
-				case 7: // ProtocolError
+				case (int)WebExceptionStatus.ProtocolError:
 					return StringResources.ProtocolError;
-				case 8: // ConnectionClosed
+				case (int)WebExceptionStatus.ConnectionClosed:
 					return StringResources.ConnectionClosed;
-				case 9: // TrustFailure
+				case (int)WebExceptionStatus.TrustFailure:
 					return StringResources.TrustFailure;
-				case 10: // SecureChannelFailure
+				case (int)WebExceptionStatus.SecureChannelFailure:
 					return StringResources.SecureChannelFailure;
-				case 11: // ServerProtocolViolation
+				case (int)WebExceptionStatus.ServerProtocolViolation:
 					return StringResources.ServerProtocolViolation;
-				case 12: // KeepAliveFailure
+				case (int)WebExceptionStatus.KeepAliveFailure:
 					return StringResources.KeepAliveFailure;
 				case (int)WebExceptionStatus.Pending:
 					return StringResources.Pending;
-				case 14: // Timeout
+				case (int)WebExceptionStatus.Timeout:
 					return StringResources.Timeout;
-				case 15: // ProxyNameResolutionFailure
+				case (int)WebExceptionStatus.ProxyNameResolutionFailure:
 					return StringResources.ProxyNameResolutionFailure;
 				case (int)WebExceptionStatus.UnknownError:
 					return StringResources.UnknownError;
 				case (int)WebExceptionStatus.MessageLengthLimitExceeded:
 					return StringResources.MessageLengthLimitExceeded;
-				case 18: // CacheEntryNotFound
+				case (int)WebExceptionStatus.CacheEntryNotFound:
 					return StringResources.CacheEntryNotFound;
-				case 19: // RequestProhibitedByCachePolicy
+				case (int)WebExceptionStatus.RequestProhibitedByCachePolicy:
 					return StringResources.RequestProhibitedByCachePolicy;
-				case 20: // RequestProhibitedByProxy
+				case (int)WebExceptionStatus.RequestProhibitedByProxy:
 					return StringResources.RequestProhibitedByProxy;
 				default:
 					{
