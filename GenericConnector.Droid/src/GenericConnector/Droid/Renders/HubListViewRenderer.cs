@@ -14,7 +14,7 @@ namespace GenericConnector.Droid.Renders
 
             var listView = this.Control;
             // Control exists only after the base call, so the selector is replaced afterwards.
-            listView.Selector = Resources.GetDrawable(2130837531);
+            listView.Selector = Resources.GetDrawable(Resource.Drawable.ListBackground);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace GenericConnector.Droid.Renders
         {
             // The background must be set before the base call so that it is in place when the base
             // renderer sets up the element.
-            this.SetBackgroundResource(2130837532);
+            this.SetBackgroundResource(Resource.Drawable.ListItemBackground);
             base.OnElementChanged(e);
         }
     }
