@@ -15,7 +15,6 @@ using Color = Android.Graphics.Color;
 using AColor = Android.Graphics.Color;
 using TextAlignment = Android.Views.TextAlignment;
 using AScale = Android.Widget.ImageView.ScaleType;
-using Xamarin.Forms.Platform.Android;
 using GenericConnector.ErrorHandling;
 [assembly: Xamarin.Forms.ExportRenderer(typeof(GenericConnector.StoreDialogInfo.View.FieldViewCell), typeof(GenericConnector.Droid.Renders.FieldViewCellRenderer))]
 
