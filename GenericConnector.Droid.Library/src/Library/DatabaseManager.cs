@@ -62,15 +62,14 @@ namespace GenericConnector.Droid.Library
         }
 
         /// <summary>
-        /// Matches the full account name, so callers pass the "url|organization|user" string, not a
-        /// bare user name.
+        /// Matches the full account name, the "url|organization|user" string.
         /// </summary>
-        public Account getAccount(string username)
+        public Account getAccount(string accountName)
         {
             AccountManager accountManager = AccountManager.Get(context);
             foreach (Account account in accountManager.GetAccountsByType(type))
             {
-                if (account.Name.Equals(username))
+                if (account.Name.Equals(accountName))
                 {
                     return account;
                 }
@@ -98,11 +97,11 @@ namespace GenericConnector.Droid.Library
                     var name = accountManager.GetUserData(account, CONNECTION_NAME);
                     // The flag is stored as bool.ToString(), e.g. "True"; a missing value reads as
                     // null and converts to false.
-                    bool area = Convert.ToBoolean(accountManager.GetUserData(account, CONNECTION_TARGETS_FULL));
+                    bool areTargetsAvailable = Convert.ToBoolean(accountManager.GetUserData(account, CONNECTION_TARGETS_FULL));
 
                     var connection = new Connection(url, org, username, name);
                     connection.Password = accountManager.GetPassword(account);
-                    connection.AreTargetsAvailable = area;
+                    connection.AreTargetsAvailable = areTargetsAvailable;
                     var jsonTargets = accountManager.GetUserData(account, KEY_TARGETS);
                     if (jsonTargets != null)
                     {
@@ -203,9 +202,7 @@ namespace GenericConnector.Droid.Library
                     // rather than reaching the catch below.
                     var result = future.GetResult(5000, Java.Util.Concurrent.TimeUnit.Milliseconds);
 
-                    var value = (Java.Lang.Boolean) result;
-                    var b = value.BooleanValue();
-                    if (!b)
+                    if (!((Java.Lang.Boolean) result).BooleanValue())
                         throw new CredentialsStorageException(context.GetString(Resource.String.error_remove_account));
                 });
             }

@@ -21,9 +21,7 @@ namespace GenericConnector.Droid.Library
             // removed with the app.
             string documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal); // Documents folder
             var path = System.IO.Path.Combine(documentsPath, sqliteFilename);
-            var plat = new SQLitePlatformAndroid();
-            var conn = new SQLiteConnection(plat, path);
-            return conn;
+            return new SQLiteConnection(new SQLitePlatformAndroid(), path);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace GenericConnector.Droid
         Exception exception = null;
         try
         {
-          AbsFileInfoWrapperFactory absFileInfoWrapper = null;
+          AbsFileInfoWrapperFactory fileInfoWrapperFactory = null;
           // A send carries the item as its stream extra, a view as the intent's data.
           var extra = this.Intent.Extras?.GetParcelable(Intent.ExtraStream) ?? this.Intent.Data;
           // Content URIs are read through the ContentResolver; any other value is taken as a file
@@ -81,7 +81,7 @@ namespace GenericConnector.Droid
           if (extra.ToString().StartsWith("content"))
           {
             var uri = (Android.Net.Uri)extra;
-            absFileInfoWrapper = new ContentUriWrapperFactory(extra.ToString(), uri,
+            fileInfoWrapperFactory = new ContentUriWrapperFactory(extra.ToString(), uri,
               this.ContentResolver);
           }
           else
@@ -90,9 +90,9 @@ namespace GenericConnector.Droid
             // AbsolutePath keeps percent escapes, so "my%20doc.pdf" becomes "my doc.pdf" before it
             // is used as a path.
             string path = Uri.UnescapeDataString(uri.AbsolutePath);
-            absFileInfoWrapper = new FileInfoWrapperFactory(path);
+            fileInfoWrapperFactory = new FileInfoWrapperFactory(path);
           }
-          await app.navigateToUploadPageAsync(absFileInfoWrapper);
+          await app.navigateToUploadPageAsync(fileInfoWrapperFactory);
         }
         catch(Exception e)
         {
@@ -116,9 +116,7 @@ namespace GenericConnector.Droid
     {
       base.OnConfigurationChanged(newConfig);
 
-
-      var native = AndroidService.Instance;
-      native.OnConfigurationChange(newConfig.ScreenWidthDp, newConfig.ScreenHeightDp);
+      AndroidService.Instance.OnConfigurationChange(newConfig.ScreenWidthDp, newConfig.ScreenHeightDp);
     }
   }
 }

@@ -58,15 +58,10 @@ namespace GenericConnector.SelectDialog.ViewModel
             // Set only after validation, so a rejected couple never shows the busy state.
             IsLoading = true;
 
-            var client = App.WebManager;
-
-            List<StoreDialog> storeDialogs = await client.GetStoreDialogsAsync(connection);
+            List<StoreDialog> storeDialogs = await App.WebManager.GetStoreDialogsAsync(connection);
 
             // Keeps only dialogs belonging to the chosen cabinet.
-            IEnumerable<StoreDialog> dialogsFromCabinet =
-                storeDialogs.Where(dialog => dialog.IsForFileCabinet(fileCabinet));
-
-            List<StoreDialog> dialogList = dialogsFromCabinet.ToList();
+            List<StoreDialog> dialogList = storeDialogs.Where(dialog => dialog.IsForFileCabinet(fileCabinet)).ToList();
             ItemsSource.addDialogs(dialogList, dialogToSelect);
         }
 

@@ -14,7 +14,7 @@ namespace GenericConnector.SelectTarget.View
 {
 	public partial class TargetSelectPage : ContentPage
 	{
-		TargetCouple targetCoupled = null;
+		TargetCouple targetCouple = null;
 		TargetSelectViewModel viewModel = null;
 		bool isSaving = false;
 		bool isVisible = false;
@@ -32,7 +32,7 @@ namespace GenericConnector.SelectTarget.View
 				}
 			};
 
-			targetCoupled = new TargetCouple(item);
+			targetCouple = new TargetCouple(item);
 			viewModel = new TargetSelectViewModel();
 
 			BindingContext = viewModel;
@@ -52,7 +52,7 @@ namespace GenericConnector.SelectTarget.View
 		public void Save()
 		{
 			isSaving = true;
-			MessagingCenter.Send<ContentPage, TargetCouple>(this, "UpdateTarget", targetCoupled);
+			MessagingCenter.Send<ContentPage, TargetCouple>(this, "UpdateTarget", targetCouple);
 		}
 
 		protected override async void OnAppearing()
@@ -68,10 +68,10 @@ namespace GenericConnector.SelectTarget.View
 				// Targets are loaded only on the first appearance. On later appearances only the
 				// earlier choice is marked again as active.
 				if (viewModel.ItemsSource.Count == 0) {
-					await viewModel.LoadTargetsAsync (targetCoupled);
+					await viewModel.LoadTargetsAsync (targetCouple);
 				}
-				else if (targetCoupled.TargetOld != null) {
-					viewModel.ItemsSource.setNewActiveElement (targetCoupled.TargetOld);
+				else if (targetCouple.TargetOld != null) {
+					viewModel.ItemsSource.setNewActiveElement (targetCouple.TargetOld);
 				}
 			} catch (Exception e) {
 				exception = e;
@@ -116,7 +116,7 @@ namespace GenericConnector.SelectTarget.View
 
 					// A copy is stored, so later edits on the following pages do not change the
 					// item shown in the list.
-					targetCoupled.TargetNew = viewModelItem.Target.Copy();
+					targetCouple.TargetNew = viewModelItem.Target.Copy();
 
 					if (viewModelItem.HasNextPage)
 					{
@@ -125,15 +125,13 @@ namespace GenericConnector.SelectTarget.View
 						// or empty.
 						if (viewModelItem.PossibleDialogs != null && viewModelItem.PossibleDialogs.Count > 1)
 						{
-							var nextPage = new SelectDialogPage(targetCoupled);
+							var nextPage = new SelectDialogPage(targetCouple);
 							await Navigation.PushAsync(nextPage);
 						}
 						else
 						{
-							var dialogs = viewModelItem.PossibleDialogs;
-
-							targetCoupled.TargetNew.StoreDialog = dialogs.First();
-							var nextPage = new StoreDialogPage(targetCoupled, false);
+							targetCouple.TargetNew.StoreDialog = viewModelItem.PossibleDialogs.First();
+							var nextPage = new StoreDialogPage(targetCouple, false);
 
 							await Navigation.PushAsync(nextPage);
 						}
@@ -143,9 +141,9 @@ namespace GenericConnector.SelectTarget.View
 						// If the user was supposed to be informed about the Integration
 						// Server not being properly setup the user is informed now, even if
 						// the FileCabinet has been selected and can be used.
-						if (viewModel.IsOnlyOneTargetAvailable && targetCoupled.TargetOld == null)
+						if (viewModel.IsOnlyOneTargetAvailable && targetCouple.TargetOld == null)
 						{
-							targetCoupled.Connection.AreTargetsAvailable = false;
+							targetCouple.Connection.AreTargetsAvailable = false;
 						}
 						Save();
 

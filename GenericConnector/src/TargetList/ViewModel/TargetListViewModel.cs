@@ -37,31 +37,31 @@ namespace GenericConnector.TargetList.ViewModel {
         private Stack<PendingItem> pendingDeletions = new Stack<PendingItem>();
 
         /// <summary>PropertyChanged event handler.</summary>
-        private PropertyChangedEventHandler ep;
+        private PropertyChangedEventHandler propertyChanged;
 
         /// <summary>PropertyChanged event.</summary>
         public event PropertyChangedEventHandler PropertyChanged {
             // Delegates are immutable, so Combine builds a new handler. The loop retries until no
-            // other thread has swapped ep between the read and CompareExchange, so no concurrent
-            // subscription is lost.
+            // other thread has swapped the handler between the read and CompareExchange, so no
+            // concurrent subscription is lost.
             add {
-                PropertyChangedEventHandler p1, p2 = ep;
+                PropertyChangedEventHandler expected, current = propertyChanged;
 
                 do {
-                    p1 = p2;
-                    var p3 = (PropertyChangedEventHandler)System.Delegate.Combine (p1, value);
-                    p2 = System.Threading.Interlocked.CompareExchange (ref ep, p3, p1);
-                } while ((object)p2 != (object)p1);
+                    expected = current;
+                    var updated = (PropertyChangedEventHandler)System.Delegate.Combine (expected, value);
+                    current = System.Threading.Interlocked.CompareExchange (ref propertyChanged, updated, expected);
+                } while ((object)current != (object)expected);
             }
             // Same lock-free retry as add, using Remove instead of Combine.
             remove {
-                PropertyChangedEventHandler p1, p2 = ep;
+                PropertyChangedEventHandler expected, current = propertyChanged;
 
                 do {
-                    p1 = p2;
-                    var p3 = (PropertyChangedEventHandler)System.Delegate.Remove (p1, value);
-                    p2 = System.Threading.Interlocked.CompareExchange (ref ep, p3, p1);
-                } while ((object)p2 != (object)p1);
+                    expected = current;
+                    var updated = (PropertyChangedEventHandler)System.Delegate.Remove (expected, value);
+                    current = System.Threading.Interlocked.CompareExchange (ref propertyChanged, updated, expected);
+                } while ((object)current != (object)expected);
             }
         }
 
@@ -518,7 +518,7 @@ namespace GenericConnector.TargetList.ViewModel {
         protected virtual void OnPropertyChanged ([CallerMemberName] string propertyName = null) {
             // The handler is copied to a local so a concurrent unsubscribe between the null check
             // and the call cannot turn it into null.
-            var handler = this.ep;
+            var handler = this.propertyChanged;
 
             if (handler != null) {
                 handler (this, new PropertyChangedEventArgs (propertyName));

@@ -29,8 +29,7 @@ namespace GenericConnector.Droid.ContentResolvers
     {
       // Each call wraps the same underlying stream, so a second call starts wherever the first
       // read stopped.
-      var pfs = new ProgressFileStream(this.stream, this.length);
-      return pfs;
+      return new ProgressFileStream(this.stream, this.length);
     }
 
     public string ContentType

@@ -20,8 +20,7 @@ namespace GenericConnector.Droid.Renders
         {
             base.OnElementChanged(e);
 
-            var label = Control;
-            label.SetOnClickListener(this);
+            Control.SetOnClickListener(this);
         }
 
         public void OnClick(Android.Views.View view)
